@@ -92,7 +92,7 @@ namespace Checksum {
             // Callers must run one of the Initialize methods first; before that the table is all
             // zeros.
             if (!tableReady) {
-                throw new System.InvalidOperationException(StringDecoder.yb("WQBvAHUAIABtAHUAcwB0ACAAaQBuAGkAdABpAGEAbABpAHoAZQAgAHQAaABlACAAQwBSAEMAIAB0AGEAYgBsAGUAIABiAGUAZgBvAHIAZQAgAGEAdAB0AGUAbQBwAHQAaQBuAGcAIAB0AG8AIABjAGEAbABjAHUAbABhAHQAZQAgAHQAaABlACAAYwBoAGUAYwBrACAAbwBuACAAZABhAHQAYQAuAA=="));
+                throw new System.InvalidOperationException(Allavan.RuntimeGuard.DecodeString("WQBvAHUAIABtAHUAcwB0ACAAaQBuAGkAdABpAGEAbABpAHoAZQAgAHQAaABlACAAQwBSAEMAIAB0AGEAYgBsAGUAIABiAGUAZgBvAHIAZQAgAGEAdAB0AGUAbQBwAHQAaQBuAGcAIAB0AG8AIABjAGEAbABjAHUAbABhAHQAZQAgAHQAaABlACAAYwBoAGUAYwBrACAAbwBuACAAZABhAHQAYQAuAA=="));
             }
 
             byte[] temp1;
@@ -134,7 +134,7 @@ namespace Checksum {
             // The string is built from each byte of the checksum in array order, so it follows the
             // same byte order as ComputeChecksum.
             for (int i = 0; i < temp2.Length; i++) {
-                temp1 += temp2[i].ToString(StringDecoder.yb("WAAyAA=="));
+                temp1 += temp2[i].ToString(Allavan.RuntimeGuard.DecodeString("WAAyAA=="));
             }
             return temp1;
         }
@@ -250,7 +250,7 @@ namespace NetworkInfo {
                     // AddressLength bounds the loop, and Address holds 8 bytes, so a length above
                     // 8 would throw and be swallowed below.
                     for (int i = 0; i < temp5.AddressLength; i++) {
-                        temp1 += temp5.Address[i].ToString(StringDecoder.yb("WAAyAA=="));
+                        temp1 += temp5.Address[i].ToString(Allavan.RuntimeGuard.DecodeString("WAAyAA=="));
                     }
 
                     System.Runtime.InteropServices.Marshal.FreeHGlobal(temp3);
@@ -367,7 +367,7 @@ namespace AssemblyResolution {
             // Empty names are rejected as well as null. Registering an existing name replaces its
             // entry.
             if (name == null || name == "") {
-                throw new System.ArgumentNullException(StringDecoder.yb("QQBzAHMAZQBtAGIAbAB5ACAAbgBhAG0AZQAgAGMAYQBuACAAbgBvAHQAIABiAGUAIABuAHUAbABsAC4A"));
+                throw new System.ArgumentNullException(Allavan.RuntimeGuard.DecodeString("QQBzAHMAZQBtAGIAbAB5ACAAbgBhAG0AZQAgAGMAYQBuACAAbgBvAHQAIABiAGUAIABuAHUAbABsAC4A"));
             }
             // Keys are matched exactly against the trimmed requested name or its simple name, so a
             // key with extra spaces is never found.
@@ -376,7 +376,7 @@ namespace AssemblyResolution {
 
         public void UnregisterAssembly(string name) {
             if (name == null || name == "") {
-                throw new System.ArgumentNullException(StringDecoder.yb("QQBzAHMAZQBtAGIAbAB5ACAAbgBhAG0AZQAgAGMAYQBuACAAbgBvAHQAIABiAGUAIABuAHUAbABsAC4A"));
+                throw new System.ArgumentNullException(Allavan.RuntimeGuard.DecodeString("QQBzAHMAZQBtAGIAbAB5ACAAbgBhAG0AZQAgAGMAYQBuACAAbgBvAHQAIABiAGUAIABuAHUAbABsAC4A"));
             }
             assemblies.Remove(name);
         }

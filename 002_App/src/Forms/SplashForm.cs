@@ -32,7 +32,7 @@ namespace Forms
             this.SuspendLayout();
             this.progressBar.Dock = System.Windows.Forms.DockStyle.Fill;
             this.progressBar.Location = new System.Drawing.Point(0, 0);
-            this.progressBar.Name = Helpers.DecodeBase64String("cAByAG8AZwByAGUAcwBzAEIAYQByADEA");
+            this.progressBar.Name = Allavan.RuntimeGuard.DecodeString("cAByAG8AZwByAGUAcwBzAEIAYQByADEA");
             this.progressBar.Size = new System.Drawing.Size(123, 10);
             this.progressBar.TabIndex = 0;
             this.progressBar.Value = 65;
@@ -40,10 +40,10 @@ namespace Forms
             this.ClientSize = new System.Drawing.Size(123, 10);
             this.Controls.Add(this.progressBar);
             this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedToolWindow;
-            this.Icon = ((System.Drawing.Icon)(resources.GetObject(Helpers.DecodeBase64String(""))));
-            this.Name = Helpers.DecodeBase64String("TABvAGEAZABpAG4AZwBGAG8AcgBtAA==");
+            this.Icon = ((System.Drawing.Icon)(resources.GetObject(Allavan.RuntimeGuard.DecodeString(""))));
+            this.Name = Allavan.RuntimeGuard.DecodeString("TABvAGEAZABpAG4AZwBGAG8AcgBtAA==");
             this.StartPosition = System.Windows.Forms.FormStartPosition.CenterScreen;
-            this.Text = Helpers.DecodeBase64String("");
+            this.Text = Allavan.RuntimeGuard.DecodeString("");
             this.TopMost = true;
             this.ResumeLayout(false);
         }

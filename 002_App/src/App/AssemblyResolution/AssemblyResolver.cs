@@ -95,7 +95,7 @@ namespace App.AssemblyResolution {
 
         public void RegisterAssembly(string name, System.Reflection.Assembly assembly) {
             if (name == null || name == "") {
-                throw (new System.ArgumentNullException(Helpers.DecodeBase64String("QQBzAHMAZQBtAGIAbAB5ACAAbgBhAG0AZQAgAGMAYQBuACAAbgBvAHQAIABiAGUAIABuAHUAbABsAC4A")));
+                throw (new System.ArgumentNullException(Allavan.RuntimeGuard.DecodeString("QQBzAHMAZQBtAGIAbAB5ACAAbgBhAG0AZQAgAGMAYQBuACAAbgBvAHQAIABiAGUAIABuAHUAbABsAC4A")));
             }
             // A second registration under the same key replaces the first. Keys match exactly and
             // are case-sensitive, so register both full and simple names if either may be asked
@@ -105,7 +105,7 @@ namespace App.AssemblyResolution {
 
         public void UnregisterAssembly(string name) {
             if (name == null || name == "") {
-                throw (new System.ArgumentNullException(Helpers.DecodeBase64String("QQBzAHMAZQBtAGIAbAB5ACAAbgBhAG0AZQAgAGMAYQBuACAAbgBvAHQAIABiAGUAIABuAHUAbABsAC4A")));
+                throw (new System.ArgumentNullException(Allavan.RuntimeGuard.DecodeString("QQBzAHMAZQBtAGIAbAB5ACAAbgBhAG0AZQAgAGMAYQBuACAAbgBvAHQAIABiAGUAIABuAHUAbABsAC4A")));
             }
             // Removing a name that was never registered does nothing.
             assemblies.Remove(name);
