@@ -55,7 +55,7 @@ namespace Example
                 case "guard":
                     Allavan.RuntimeGuard.Initialize();
                     Allavan.RuntimeGuard.LoadNative();
-                    Console.WriteLine("registered and validated " + typeof(Allavan.RuntimeGuard).Assembly.Location);
+                    Console.WriteLine("Initialize and LoadNative ran for " + typeof(Allavan.RuntimeGuard).Assembly.Location);
                     return 0;
             }
             Console.Error.WriteLine("commands: deobfuscate MAP TRACE | crc TEXT | mac | keystore KEY | sign KEY DATA SIG | verify KEY DATA SIG | resolve DLL NAME | show | guard");
