@@ -271,7 +271,7 @@ namespace AssemblyResolution {
         private System.Collections.Hashtable assemblies = new System.Collections.Hashtable();
         private bool scanLoadedAssemblies;
         private bool allowPartialName;
-        private bool resolving;
+        private System.Threading.ThreadLocal<bool> resolving = new System.Threading.ThreadLocal<bool>();
 
         /// <summary>
         /// Initializes a new instance of the AssemblyResolver class.
@@ -290,8 +290,9 @@ namespace AssemblyResolution {
 
         internal System.Reflection.Assembly OnAssemblyResolve(object sender, System.ResolveEventArgs args) {
             // Assembly.Load below can raise AssemblyResolve again on this same handler; the flag
-            // makes such nested calls return null at once so they do not recurse.
-            if (resolving) {
+            // makes such nested calls return null at once so they do not recurse. It is kept per
+            // thread, so a resolve on another thread at the same moment still runs.
+            if (resolving.Value) {
                 return null;
             }
 
@@ -299,7 +300,7 @@ namespace AssemblyResolution {
             string temp2 = "";
             System.Reflection.Assembly temp3 = null;
 
-            resolving = true;
+            resolving.Value = true;
             try {
                 temp1 = args.Name.Trim();
                 temp2 = GetSimpleName(temp1);
@@ -347,7 +348,7 @@ namespace AssemblyResolution {
             } finally {
                 // Cleared in finally so a throw cannot leave the resolver refusing all later
                 // requests.
-                resolving = false;
+                resolving.Value = false;
             }
 
             return temp3;

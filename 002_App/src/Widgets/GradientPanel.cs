@@ -175,6 +175,7 @@ namespace Widgets
                     brush.SetSigmaBellShape(0.7f);
                     e.Graphics.FillRectangle(brush, bounds);
                 }
+                brush.Dispose();
             }
         }
     }

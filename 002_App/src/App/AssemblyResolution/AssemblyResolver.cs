@@ -3,7 +3,7 @@ namespace App.AssemblyResolution {
         System.Collections.Hashtable assemblies = new System.Collections.Hashtable();
         bool searchLoadedAssemblies = false;
         bool allowPartialNameLoad = false;
-        bool resolving = false;
+        System.Threading.ThreadLocal<bool> resolving = new System.Threading.ThreadLocal<bool>();
 
         public AssemblyResolver() {
             System.AppDomain domain = System.AppDomain.CurrentDomain;
@@ -12,15 +12,15 @@ namespace App.AssemblyResolution {
 
         internal System.Reflection.Assembly ResolveAssembly(object sender, System.ResolveEventArgs args) {
             // The flag blocks re-entry: the Assembly.Load calls below can raise AssemblyResolve
-            // again on this thread, and without it that would recurse. It is a plain field, so a
-            // resolve on another thread at the same moment also gets null.
-            if (resolving) return null;
+            // again on this thread, and without it that would recurse. It is kept per thread, so a
+            // resolve on another thread at the same moment still runs.
+            if (resolving.Value) return null;
 
             string fullName = "";
             string simpleName = "";
             System.Reflection.Assembly result = null;
 
-            resolving = true;
+            resolving.Value = true;
 
             try {
                 fullName = args.Name.Trim();
@@ -78,7 +78,7 @@ namespace App.AssemblyResolution {
             } finally {
                 // Cleared in finally so that a thrown exception cannot leave every later resolve
                 // returning null.
-                resolving = false;
+                resolving.Value = false;
             }
             return result;
         }
