@@ -13,18 +13,16 @@ namespace Checksum {
         }
 
         static Crc32() {
-            table = new uint[256];
-            currentPolynomial = 3988292384u;
+            table = new uint[TableSize];
+            currentPolynomial = DefaultPolynomial;
         }
 
-        [System.Runtime.CompilerServices.SpecialName]
         public static bool IsTableReady() {
             return tableReady;
         }
 
         [System.CLSCompliant(false)]
         public static uint Polynomial {
-            [System.Runtime.CompilerServices.SpecialName]
             get {
                 return currentPolynomial;
             }
@@ -37,54 +35,53 @@ namespace Checksum {
             if (!tableReady) {
                 currentPolynomial = polynomial;
 
-                uint temp1 = 0;
-                uint temp2 = 0;
-                uint temp3 = 0;
+                uint index = 0;
+                uint bitsLeft = 0;
+                uint entry = 0;
 
-                temp1 = 0;
                 // Table entry for each byte value 0..255, built by shifting right eight times and
                 // XOR-ing the polynomial in whenever the low bit is set (LSB-first, reflected
                 // CRC).
-                while (temp1 < 256) {
-                    temp3 = temp1;
-                    temp2 = 8;
-                    while (temp2 > 0) {
-                        if ((temp3 & 1) != 0) {
-                            temp3 = (temp3 >> 1) ^ currentPolynomial;
+                while (index < TableSize) {
+                    entry = index;
+                    bitsLeft = 8;
+                    while (bitsLeft > 0) {
+                        if ((entry & 1) != 0) {
+                            entry = (entry >> 1) ^ currentPolynomial;
                         } else {
-                            temp3 >>= 1;
+                            entry >>= 1;
                         }
-						temp2 = temp2 - 1;
+						bitsLeft = bitsLeft - 1;
                     }
-                    table[temp1] = temp3;
-					temp1 = temp1 + 1;
+                    table[index] = entry;
+					index = index + 1;
                 }
                 tableReady = true;
             }
         }
 
         public static void InitializeFromInt(int polynomial) {
-            byte[] temp1;
-            uint temp2;
+            byte[] bytes;
+            uint unsignedPolynomial;
             // convert into bytes
-            temp1 = System.BitConverter.GetBytes(polynomial);
+            bytes = System.BitConverter.GetBytes(polynomial);
 
             // Reinterprets the int's bits as unsigned, so a negative int such as -306674912
             // becomes 3988292384.
-            temp2 = System.BitConverter.ToUInt32(temp1, 0);
+            unsignedPolynomial = System.BitConverter.ToUInt32(bytes, 0);
 
             // change the polynomal
-            Initialize(temp2);
+            Initialize(unsignedPolynomial);
         }
 
         public static void InitializeFromLong(long polynomial) {
             // Keeps only the low 32 bits; higher bits of the long are dropped.
-            uint temp1 = (uint) (polynomial & 0xFFFFFFFFL);
-            Initialize(temp1);
+            uint lowBits = (uint) (polynomial & 0xFFFFFFFFL);
+            Initialize(lowBits);
         }
 
         public static void InitializeDefault() {
-            Initialize(3988292384u/*0xEDB88320*/);
+            Initialize(DefaultPolynomial);
         }
 
         public static byte[] ComputeChecksum(byte[] data) {
@@ -95,30 +92,28 @@ namespace Checksum {
                 throw new System.InvalidOperationException(Allavan.RuntimeGuard.DecodeString("WQBvAHUAIABtAHUAcwB0ACAAaQBuAGkAdABpAGEAbABpAHoAZQAgAHQAaABlACAAQwBSAEMAIAB0AGEAYgBsAGUAIABiAGUAZgBvAHIAZQAgAGEAdAB0AGUAbQBwAHQAaQBuAGcAIAB0AG8AIABjAGEAbABjAHUAbABhAHQAZQAgAHQAaABlACAAYwBoAGUAYwBrACAAbwBuACAAZABhAHQAYQAuAA=="));
             }
 
-            byte[] temp1;
-            uint temp2 = 0;
+            byte[] checksum;
+            uint finalCrc = 0;
             // A null array throws here; the length is taken as unsigned so the index loop compares
             // unsigned values.
-            uint temp3 = (uint) data.Length;
-            uint temp4 = 0;
+            uint length = (uint) data.Length;
+            uint index = 0;
             // The CRC starts at all ones and is inverted at the end, so an empty array gives a
             // checksum of 0.
-            uint temp5 = (uint)0xFFFFFFFF;
+            uint crc = 0xFFFFFFFF;
 
-            temp4 = 0;
-
-            while (temp4 < temp3) {
+            while (index < length) {
                 // One table lookup per byte: the low byte of the running CRC XOR the data byte
                 // picks the entry, and the CRC shifts right by 8.
-                temp5 = (temp5 >> 8) ^ table[((data[temp4] ^ temp5) & 0xFF)];
-                temp4 = temp4 + 1;
+                crc = (crc >> 8) ^ table[((data[index] ^ crc) & 0xFF)];
+                index = index + 1;
             }
 
-            temp2 = temp5 ^ ((uint)0xFFFFFFFF);
+            finalCrc = crc ^ 0xFFFFFFFF;
             // BitConverter uses machine byte order, so on little-endian hardware the least
             // significant CRC byte comes first in the returned array.
-            temp1 = System.BitConverter.GetBytes(temp2);
-            return temp1;
+            checksum = System.BitConverter.GetBytes(finalCrc);
+            return checksum;
         }
 
         public static byte[] ComputeStringChecksum(string text) {
@@ -128,27 +123,27 @@ namespace Checksum {
         }
 
         public static string ComputeStringChecksumText(string text) {
-            string temp1 = "";
-            byte[] temp2 = ComputeEncodedChecksum(text, System.Text.Encoding.ASCII);
+            string checksumText = "";
+            byte[] checksum = ComputeEncodedChecksum(text, System.Text.Encoding.ASCII);
 
             // The string is built from each byte of the checksum in array order, so it follows the
             // same byte order as ComputeChecksum.
-            for (int i = 0; i < temp2.Length; i++) {
-                temp1 += temp2[i].ToString(Allavan.RuntimeGuard.DecodeString("WAAyAA=="));
+            for (int i = 0; i < checksum.Length; i++) {
+                checksumText += checksum[i].ToString(Allavan.RuntimeGuard.DecodeString("WAAyAA=="));
             }
-            return temp1;
+            return checksumText;
         }
 
-        public static byte[] ComputeEncodedChecksum(string asc, System.Text.Encoding encoding) {
-            byte[] temp1 = encoding.GetBytes(asc);
-            return ComputeChecksum(temp1);
+        public static byte[] ComputeEncodedChecksum(string text, System.Text.Encoding encoding) {
+            byte[] bytes = encoding.GetBytes(text);
+            return ComputeChecksum(bytes);
         }
     }
 }
 namespace NetworkInfo {
     internal class AdapterInfo {
         [System.Runtime.InteropServices.DllImport("iphlpapi.dll", EntryPoint="GetAdaptersInfo", CharSet=System.Runtime.InteropServices.CharSet.Ansi)]
-        public static extern int GetAdaptersInfo(System.IntPtr p0, ref long p1);
+        public static extern int GetAdaptersInfo(System.IntPtr buffer, ref long bufferSize);
 
         internal struct AdapterInfoRecord {
 #pragma warning disable 649
@@ -227,41 +222,38 @@ namespace NetworkInfo {
         }
 
         internal static string GetMacAddress() {
-            string temp1 = string.Empty;
+            string macAddress = string.Empty;
 
             try {
                 // The first call passes room for a single record; if that is too small the call
-                // reports the needed size through temp2.
-                long temp2 = System.Runtime.InteropServices.Marshal.SizeOf(typeof(AdapterInfoRecord));
-                System.IntPtr temp3 = System.Runtime.InteropServices.Marshal.AllocHGlobal(new System.IntPtr(temp2));
-                int retVal = GetAdaptersInfo(temp3, ref temp2);
+                // reports the needed size through bufferSize.
+                long bufferSize = System.Runtime.InteropServices.Marshal.SizeOf(typeof(AdapterInfoRecord));
+                System.IntPtr buffer = System.Runtime.InteropServices.Marshal.AllocHGlobal(new System.IntPtr(bufferSize));
+                int retVal = GetAdaptersInfo(buffer, ref bufferSize);
 
                 // 111 is the buffer-overflow result; the buffer is regrown to the size the first
                 // call reported and the call is made again.
                 if (retVal == 111) {
-                    temp3 = System.Runtime.InteropServices.Marshal.ReAllocHGlobal(temp3, new System.IntPtr(temp2));
-                    retVal = GetAdaptersInfo(temp3, ref temp2);
+                    buffer = System.Runtime.InteropServices.Marshal.ReAllocHGlobal(buffer, new System.IntPtr(bufferSize));
+                    retVal = GetAdaptersInfo(buffer, ref bufferSize);
                 }
 
                 if (retVal == 0) {
-                    System.IntPtr temp4 = temp3;
                     // Only the first record in the list is read; the Next chain is never followed.
-                    AdapterInfoRecord temp5 = (AdapterInfoRecord) System.Runtime.InteropServices.Marshal.PtrToStructure(temp4, typeof(AdapterInfoRecord));
+                    AdapterInfoRecord adapter = (AdapterInfoRecord) System.Runtime.InteropServices.Marshal.PtrToStructure(buffer, typeof(AdapterInfoRecord));
                     // AddressLength bounds the loop, and Address holds 8 bytes, so a length above
                     // 8 would throw and be swallowed below.
-                    for (int i = 0; i < temp5.AddressLength; i++) {
-                        temp1 += temp5.Address[i].ToString(Allavan.RuntimeGuard.DecodeString("WAAyAA=="));
+                    for (int i = 0; i < adapter.AddressLength; i++) {
+                        macAddress += adapter.Address[i].ToString(Allavan.RuntimeGuard.DecodeString("WAAyAA=="));
                     }
 
-                    System.Runtime.InteropServices.Marshal.FreeHGlobal(temp3);
+                    System.Runtime.InteropServices.Marshal.FreeHGlobal(buffer);
                 } else {
-                    System.Runtime.InteropServices.Marshal.FreeHGlobal(temp3);
+                    System.Runtime.InteropServices.Marshal.FreeHGlobal(buffer);
                 }
             }
             catch {}
-            if (temp1 == string.Empty)
-                temp1 = "";
-            return temp1;
+            return macAddress;
         }
     }
 }
@@ -281,11 +273,8 @@ namespace AssemblyResolution {
         /// </remarks>
         public AssemblyResolver() {
             // The handler is attached for the life of the AppDomain; nothing here detaches it.
-            System.AppDomain temp1 = System.AppDomain.CurrentDomain;
-            temp1.AssemblyResolve += new System.ResolveEventHandler(OnAssemblyResolve);
-        }
-
-        static AssemblyResolver() {
+            System.AppDomain domain = System.AppDomain.CurrentDomain;
+            domain.AssemblyResolve += new System.ResolveEventHandler(OnAssemblyResolve);
         }
 
         internal System.Reflection.Assembly OnAssemblyResolve(object sender, System.ResolveEventArgs args) {
@@ -296,53 +285,53 @@ namespace AssemblyResolution {
                 return null;
             }
 
-            string temp1 = "";
-            string temp2 = "";
-            System.Reflection.Assembly temp3 = null;
+            string fullName = "";
+            string simpleName = "";
+            System.Reflection.Assembly result = null;
 
             resolving.Value = true;
             try {
-                temp1 = args.Name.Trim();
-                temp2 = GetSimpleName(temp1);
+                fullName = args.Name.Trim();
+                simpleName = GetSimpleName(fullName);
 
                 // Lookup order: exact registered name, registered simple name, normal load, loaded
                 // assemblies if enabled, then partial-name load if enabled. The first non-null
                 // result wins.
-                temp3 = (System.Reflection.Assembly) assemblies[temp1];
+                result = (System.Reflection.Assembly) assemblies[fullName];
 
-                if (temp3 == null)
-                    temp3 = (System.Reflection.Assembly) assemblies[temp2];
+                if (result == null)
+                    result = (System.Reflection.Assembly) assemblies[simpleName];
 
-                if (temp3 == null) {
+                if (result == null) {
                     try {
-                        temp3 = System.Reflection.Assembly.Load(temp1);
+                        result = System.Reflection.Assembly.Load(fullName);
                     } catch (System.Exception) {
-                        temp3 = null;
+                        result = null;
                     }
                 }
 
-                if (temp3 == null && scanLoadedAssemblies) {
+                if (result == null && scanLoadedAssemblies) {
                     foreach (System.Reflection.Assembly assy in System.AppDomain.CurrentDomain.GetAssemblies()) {
                         // A loaded assembly matches on full name or on simple name alone, so a
                         // different version or key with the same simple name can be returned.
-                        if (temp1 == assy.FullName) {
-                            temp3 = assy;
+                        if (fullName == assy.FullName) {
+                            result = assy;
                             break;
                         } else {
                             string name = GetSimpleName(assy.FullName);
-                            if (temp2 == name) {
-                                temp3 = assy;
+                            if (simpleName == name) {
+                                result = assy;
                                 break;
                             }
                         }
                     }
                 }
 
-                if (temp3 == null && allowPartialName) {
+                if (result == null && allowPartialName) {
                     try {
-                        temp3 = System.Reflection.Assembly.LoadWithPartialName(temp2);
+                        result = System.Reflection.Assembly.LoadWithPartialName(simpleName);
                     } catch (System.Exception) {
-                        temp3 = null;
+                        result = null;
                     }
                 }
             } finally {
@@ -351,20 +340,20 @@ namespace AssemblyResolution {
                 resolving.Value = false;
             }
 
-            return temp3;
+            return result;
         }
 
         internal static string GetSimpleName(string fullName) {
             // Everything before the first comma, trimmed; a name with no comma is returned as is.
-            string temp1 = fullName.Trim();
-            int temp2 = temp1.IndexOf(',');
-            if (temp2 >= 0)
-                temp1 = temp1.Substring(0, temp2);
+            string name = fullName.Trim();
+            int commaIndex = name.IndexOf(',');
+            if (commaIndex >= 0)
+                name = name.Substring(0, commaIndex);
 
-            return temp1;
+            return name;
         }
 
-        public void RegisterAssembly(string name, System.Reflection.Assembly asmbly) {
+        public void RegisterAssembly(string name, System.Reflection.Assembly assembly) {
             // Empty names are rejected as well as null. Registering an existing name replaces its
             // entry.
             if (name == null || name == "") {
@@ -372,7 +361,7 @@ namespace AssemblyResolution {
             }
             // Keys are matched exactly against the trimmed requested name or its simple name, so a
             // key with extra spaces is never found.
-            assemblies[name] = asmbly;
+            assemblies[name] = assembly;
         }
 
         public void UnregisterAssembly(string name) {
@@ -382,22 +371,18 @@ namespace AssemblyResolution {
             assemblies.Remove(name);
         }
 
-        [System.Runtime.CompilerServices.SpecialName]
         public bool GetScanLoadedAssemblies() {
             return scanLoadedAssemblies;
         }
 
-        [System.Runtime.CompilerServices.SpecialName]
         public void SetScanLoadedAssemblies(bool b) {
             scanLoadedAssemblies = b;
         }
 
-        [System.Runtime.CompilerServices.SpecialName]
         public bool GetAllowPartialName() {
             return allowPartialName;
         }
 
-        [System.Runtime.CompilerServices.SpecialName]
         public void SetAllowPartialName(bool b) {
             allowPartialName = b;
         }
