@@ -37,8 +37,8 @@ namespace Allavan
                     {
                         Old.Obfuscated_Methods = new string[methods.Count]; //set obfuscated names
                         Old.Methods = new string[methods.Count]; //set methods
-                        methods.CopyTo(Old.Obfuscated_Methods);
-                        obfuscated_methods.CopyTo(Old.Methods);
+                        obfuscated_methods.CopyTo(Old.Obfuscated_Methods);
+                        methods.CopyTo(Old.Methods);
 
                         new_classes.Add (Old);
                     }
@@ -53,16 +53,16 @@ namespace Allavan
                 }
                 else
                 {
-                    methods.Add (s);
-                    obfuscated_methods.Add (sr.ReadLine ());
+                    obfuscated_methods.Add (s);
+                    methods.Add (sr.ReadLine ());
 
 
                     if (s == null)
                     {
                         Old.Obfuscated_Methods = new string[methods.Count]; //set obfuscated names
                         Old.Methods = new string[methods.Count]; //set methods
-                        methods.CopyTo(Old.Obfuscated_Methods);
-                        obfuscated_methods.CopyTo(Old.Methods);
+                        obfuscated_methods.CopyTo(Old.Obfuscated_Methods);
+                        methods.CopyTo(Old.Methods);
 
                         new_classes.Add (Old);
 
