@@ -30,19 +30,19 @@ namespace Allavan
 		{
 		}
 
-		internal static string InvertString(string A_0)
+		internal static string InvertString(string value)
 		{
 			string text = "";
-			for (int i = 0; i < A_0.Length; i++)
+			for (int i = 0; i < value.Length; i++)
 			{
-				text += (char)(255 - (byte)A_0[i]);
+				text += (char)(255 - (byte)value[i]);
 			}
 			return text;
 		}
 
-		internal static string DecodeString(string A_0)
+		internal static string DecodeString(string value)
 		{
-			byte[] bytes = Convert.FromBase64String(A_0);
+			byte[] bytes = Convert.FromBase64String(value);
 			return Encoding.Unicode.GetString(bytes, 0, bytes.Length);
 		}
 
